@@ -1,0 +1,5 @@
+using System.Windows.Markup;
+
+namespace dalnetix.Core.XAMLImport.Extentions
+{
+}
