@@ -573,7 +573,7 @@ namespace Quadconverter
             PasswordStrength passwordStrength = PasswordValidator.Validate(user.Password, user.Name);
             // Any rating above Unrated counts as acceptable. The user name is passed in alongside
             // the password so the validator can take it into account.
-            bool isPasswordValid = passwordStrength > PasswordStrength.Unrated;
+            bool isPasswordValid = passwordStrength > PasswordStrength.Invalid;
 
             if (false == isPasswordValid)
             {
