@@ -1,4 +1,3 @@
- using de.welvavia.config_lib.ObjectModel.Repository;
 using de.welvavia.config_lib.Core;
 using System;
 using System.Collections.Generic;

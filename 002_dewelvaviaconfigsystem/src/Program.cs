@@ -8,6 +8,7 @@ using System.IO;
 using de.welvavia.config_lib;
 using Selsatia.Common.Core;
 using System.Reflection;
+using Quadconverter;
 
 #endregion
 

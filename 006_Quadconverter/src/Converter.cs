@@ -89,9 +89,9 @@ namespace Quadconverter
                     {
                         foreach (Slot i in device.Device.TplToSlotIDs.Keys)
                         {
-                            // Only General and COText slots are KO ids that need translation.
+                            // Only CONum and COText slots are KO ids that need translation.
                             // Scene and sequence slots are keyed by their internal id.
-                            if ((i.Type == Slot.SlotType.General) || (i.Type == Slot.SlotType.COText))
+                            if ((i.Type == Slot.SlotType.CONum) || (i.Type == Slot.SlotType.COText))
                             {
                                 if (device.Device.TplToSlotIDs[i] > 0)
                                 {
@@ -318,7 +318,7 @@ namespace Quadconverter
                     }
                     foreach (Slot i in d.TplToSlotIDs.Keys)
                     {
-                        if ((i.Type == Slot.SlotType.General) || (i.Type == Slot.SlotType.COText))
+                        if ((i.Type == Slot.SlotType.CONum) || (i.Type == Slot.SlotType.COText))
                         {
                             if (d.TplToSlotIDs[i] > 0)
                             {

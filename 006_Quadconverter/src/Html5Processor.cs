@@ -29,9 +29,6 @@ namespace Quadconverter
                     p.StartInfo.Arguments = "\"" + source + ";" + target + "\" \"" + target + "\"";
                     p.StartInfo.WorkingDirectory = Path.GetTempPath();
                     p.Start();
-                    // Setting the priority after Start can throw if the process has already
-                    // exited. The catch below turns that into a fatal log.
-                    p.PriorityClass = ProcessPriorityClass.AboveNormal;
                     p.WaitForExit();
 
                     // The artefact is registered even when the exit code is non-zero. That case is

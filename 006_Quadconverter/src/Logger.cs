@@ -77,6 +77,11 @@ using System.Threading;
         }
 
         public static void LogError(string message, ErrorType errorType,
+                string key) {
+            LogError(message, errorType, key, ItemType.None, 0);
+        }
+
+        public static void LogError(string message, ErrorType errorType,
                 string key, ItemType itemType, long id) {
             LogError(message, errorType, key, itemType, id.ToString(),
                     string.Empty);
@@ -94,7 +99,7 @@ using System.Threading;
 
         /// <summary>
         /// Records the failure and raises the global status before writing. The status rises only
-        /// from Success to Warnings, or from any level to Errors, so a later warning never lowers
+        /// from OK to Warnings, or from any level to Errors, so a later warning never lowers
         /// an earlier Errors status. Info changes no status.
         /// </summary>
         public static void LogError(string message, ErrorType errorType,
@@ -104,7 +109,7 @@ using System.Threading;
             switch (errorType) {
             case ErrorType.Warning:
                 if (Quadconverter.OutputFiles.Project.GlobalStatus
-                        == Quadconverter.OutputFiles.Project.Status.Success) {
+                        == Quadconverter.OutputFiles.Project.Status.OK) {
                     Quadconverter.OutputFiles.Project.GlobalStatus
                             = Quadconverter.OutputFiles.Project.Status
                             .Warnings;

@@ -3,7 +3,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using Selsatia.Common.Core.Extension;
-using QC.Common.Resources;
 
     /// <summary>
     /// Entry point: parses the arguments, runs the config tool, converts, writes the status and
@@ -278,9 +277,7 @@ using QC.Common.Resources;
                             = Path.GetDirectoryName(postConversionScriptPath);
                     process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     process.Start();
-                    // Priority can only be set after Start. Only IOException is caught here, and
-                    // Process swallows the rest.
-                    process.PriorityClass = ProcessPriorityClass.AboveNormal;
+                    // Only IOException is caught here, and Process swallows the rest.
                     process.WaitForExit();
                 } catch (IOException exc) {
                     Logger.LogError(typeof(Program).FullName + "."

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using QC.Common;
 
 namespace Quadconverter.Datatypes
 {
@@ -370,7 +369,7 @@ namespace Quadconverter.Datatypes
                 // Communication-object slots are written as "tag". Generated slots take their ID
                 // from the logic data and write nothing without it. Other slot types are written
                 // as "id".
-                if (slot.Type == Slot.SlotType.COObject || slot.Type == Slot.SlotType.COText)
+                if (slot.Type == Slot.SlotType.CONum || slot.Type == Slot.SlotType.COText)
                 {
                     if (slot.Generated)
                     {

@@ -81,7 +81,7 @@ namespace Quadconverter.Datatypes
 
         /// <summary>
         /// The ID-keyed dictionaries are filled by Read. The Device-keyed ones start empty and are
-        /// not filled here.
+        /// filled by BuildingStructure.Prepare.
         /// </summary>
         internal Dictionary<long, ulong> DeviceIDsToUsergroup { get; private set; }
 
