@@ -787,6 +787,7 @@ namespace hs_client_quad_cam
                 finally
                 {
                     this.mutex.Close();
+                    this.mutex = null;
                 }
             }
         }

@@ -262,7 +262,7 @@ namespace Quadconverter.OutputFiles
 		{
 			FileIO.CheckDirectory(target);
 			File.Copy(source, target, true);
-			Systems.Files.Add(target.Replace(Program.OutputPath, ""));
+			Systems.Files.Add(target.Replace(Program.OutputPath, "").Replace('/', '\\'));
 		}
 
 		internal static void Read(XmlReader xml)

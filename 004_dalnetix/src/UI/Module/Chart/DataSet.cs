@@ -1,0 +1,10 @@
+namespace dalnetix.UI.Module.Chart
+{
+    public class DataSet
+    {
+    }
+
+    public class DataValue
+    {
+    }
+}
