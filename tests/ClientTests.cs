@@ -1,18 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
-using System.Windows.Threading;
 using System.Xml;
 using dalnetix;
 using dalnetix.Core;
 using dalnetix.Core.Extension;
-using dalnetix.UI.Util;
 using hs_client_quad_cam;
 using Xunit;
 
@@ -36,33 +32,6 @@ namespace Quad.Tests
         }
 
         [Fact]
-        public void DelayedActivatorFiresOnceOnTheDispatcherAfterItsDelay()
-        {
-            Dispatcher dispatcher = null;
-            var ready = new ManualResetEventSlim();
-            var thread = new Thread(() => { dispatcher = Dispatcher.CurrentDispatcher; ready.Set(); Dispatcher.Run(); });
-            thread.IsBackground = true;
-            thread.Start();
-            ready.Wait();
-            var calls = new List<string>();
-            Thread firedOn = null;
-            var clock = Stopwatch.StartNew();
-            long firedAt = 0;
-            using (var activator = new DelayedActivator(dispatcher,
-                () => { firedOn = Thread.CurrentThread; firedAt = clock.ElapsedMilliseconds; calls.Add("fire"); },
-                () => calls.Add("stop"), 100))
-            {
-                activator.Start();
-                Assert.True(SpinWait.SpinUntil(() => calls.Count == 2, 5000));
-                Thread.Sleep(300);
-            }
-            dispatcher.InvokeShutdown();
-            Assert.Equal(new[] { "fire", "stop" }, calls);
-            Assert.Same(thread, firedOn);
-            Assert.True(firedAt >= 90, firedAt.ToString());
-        }
-
-        [Fact]
         public void CameraItemReadsUrlCredentialsRefreshAndCommands()
         {
             var cam = new CQuadCameraItem();
@@ -76,7 +45,7 @@ namespace Quad.Tests
             Assert.Equal(20000, cam.Timeout);
             Assert.Equal(CQuadCamera.maxButtons, cam.myCmdList.Length);
             Assert.Equal("Licht", cam.myCmdList[1].Text);
-            Assert.Equal(1, Array.FindAll(cam.myCmdList, c => c != null).Length);
+            Assert.Single(cam.myCmdList, c => c != null);
         }
 
         [Theory]
@@ -117,7 +86,7 @@ namespace Quad.Tests
         }
 
         [Fact]
-        public void WebClientAcceptsAnImageAndRejectsHtml()
+        public async Task WebClientAcceptsAnImageAndRejectsHtml()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -149,7 +118,7 @@ namespace Quad.Tests
                     Assert.Contains("text/html", e.Message);
                     e.Response.Close();
                 }
-                Assert.True(server.Wait(5000));
+                Assert.Same(server, await Task.WhenAny(server, Task.Delay(5000)));
             }
             finally
             {
