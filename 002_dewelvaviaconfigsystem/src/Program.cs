@@ -53,11 +53,10 @@ namespace de.welvavia.config_system
             {
                 strTApp = commandLineArgs[4];
             }
-            else // Fallback: if no Temp path is defined it is derived from the port path
+            else if (strPortPath.Length > 0) // Fallback: if no Temp path is defined it is derived from the port path
             {
                 // Assumes strPortPath begins with the PUBLIC folder path; the prefix is cut off by
-                // its length, not matched. If fewer than 3 arguments were given, strPortPath is
-                // empty and Substring throws.
+                // its length, not matched.
                 string[] pathparts = strPortPath.Substring(Environment.GetEnvironmentVariable("PUBLIC").Length).Split(Path.DirectorySeparatorChar );
                 
                 if(pathparts.Length > 3) 
