@@ -39,12 +39,7 @@ namespace de.welvavia.config_system
             bar.Items.Add(CTranslate.Lng.Translate("#system.help"), null, OnHelp);
             Controls.AddRange(new Control[] { preview, tree, log, bar });
 
-            tree.AfterSelect += delegate
-            {
-                CBasePlugIn item = tree.SelectedNode.Tag as CBasePlugIn;
-                preview.Image = null;
-                preview.ImageLocation = item != null && File.Exists(item.GetPreviewFile()) ? item.GetPreviewFile() : null;
-            };
+            tree.AfterSelect += delegate { ShowPreview(); };
             CLog.Msg.OnLog += OnLog;
             CLog.Error.OnLog += OnLog;
         }
@@ -85,6 +80,14 @@ namespace de.welvavia.config_system
             AddKind("templates", CPlugInManager.Templates);
             AddKind("symbols", CPlugInManager.Symbols);
             tree.ExpandAll();
+            ShowPreview();
+        }
+
+        private void ShowPreview()
+        {
+            CBasePlugIn item = tree.SelectedNode == null ? null : tree.SelectedNode.Tag as CBasePlugIn;
+            preview.Image = null;
+            preview.ImageLocation = item != null && File.Exists(item.GetPreviewFile()) ? item.GetPreviewFile() : null;
         }
 
         private void AddKind(string name, CPlugInManager manager)
