@@ -1,4 +1,6 @@
 using System.IO;
+using de.welvavia.config_lib.Core;
+using de.welvavia.config_lib.Core.Attribute;
 using Selsatia.Common.Core;
 using Selsatia.Common.Core.Extension;
 using Selsatia.Common.IO;
@@ -22,7 +24,7 @@ namespace Quad.Tests
 
         private enum Sample
         {
-            [System.ComponentModel.Description("described")] First,
+            First,
             Second,
         }
 
@@ -34,7 +36,8 @@ namespace Quad.Tests
             Assert.Equal(Sample.First, EnumExtensions.Parse(Sample.First, "second", false));
             Assert.Equal(Sample.Second, EnumExtensions.Parse(Sample.Second, "Third", true));
             Assert.Equal(Sample.Second, EnumExtensions.Parse(Sample.Second, null, true));
-            Assert.Equal("Second", Sample.Second.AsString<System.ComponentModel.DescriptionAttribute>());
+            Assert.Equal("denote", AddonType.Template.AsString<Localization>());
+            Assert.Equal("None", AddonType.None.AsString<Localization>());
         }
 
         [Fact]

@@ -75,6 +75,7 @@ namespace de.welvavia.config_system
 
         private void FillTree()
         {
+            tree.SelectedNode = null;
             tree.Nodes.Clear();
             AddKind("plugins", CPlugInManager.PlugIns);
             AddKind("templates", CPlugInManager.Templates);

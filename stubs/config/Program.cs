@@ -1,5 +1,5 @@
 // Stand-in for the external configurator program (config.exe) that the converter starts from
-// ..\config\config.exe in Submit and Check mode. It takes its four arguments
+// ..\config\config.exe in Submit, Check and Preview mode. It takes its four arguments
 // ("-HSVersion" Hs3File QuadPath SettingsPath), changes nothing and exits 0.
 using System;
 
