@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
 using dalnetix;
@@ -46,6 +48,10 @@ namespace Quad.Tests
             Assert.Equal(CQuadCamera.maxButtons, cam.myCmdList.Length);
             Assert.Equal("Licht", cam.myCmdList[1].Text);
             Assert.Single(cam.myCmdList, c => c != null);
+
+            var secure = new CQuadCameraItem();
+            secure.onProjectData(Xml("<cam url='HTTPS://cam.local/a.jpg'/>"));
+            Assert.Equal("https://cam.local/a.jpg", CQuadCameraItem.hideUserInfo(secure.myUri));
         }
 
         [Theory]
@@ -67,7 +73,8 @@ namespace Quad.Tests
         public void CommandsSetAndToggleTheirTagThroughTheEnvironment()
         {
             var writes = new List<string>();
-            CQuadEnvironment._item.onWriteTag = (tag, value) => writes.Add(tag + "=" + value);
+            CQuadEnvironment._item.onWriteTag = (tag, value) => writes.Add(tag + "=" + value.ToString(CultureInfo.InvariantCulture));
+            CultureInfo culture = CultureInfo.CurrentCulture;
             try
             {
                 new CQuadCameraCommand(Xml("<cmd tag='12' op='SET' value='3'/>")).callCmd();
@@ -77,12 +84,15 @@ namespace Quad.Tests
                 toggle.callCmd();
                 new CQuadCameraCommand(Xml("<cmd tag='14' op='push' value='1'/>")).callCmd();
                 new CQuadCameraCommand(Xml("<cmd op='set' value='1'/>")).callCmd();
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                new CQuadCameraCommand(Xml("<cmd tag='15' op='set' value='0.5'/>")).callCmd();
             }
             finally
             {
+                Thread.CurrentThread.CurrentCulture = culture;
                 CQuadEnvironment._item.onWriteTag = null;
             }
-            Assert.Equal(new[] { "12=3", "13=5", "13=0", "13=5" }, writes);
+            Assert.Equal(new[] { "12=3", "13=5", "13=0", "13=5", "15=0.5" }, writes);
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Threading;
 using de.welvavia.config_lib;
 using de.welvavia.config_lib.Core;
 using ICSharpCode.SharpZipLib.Zip;
@@ -178,6 +179,8 @@ namespace Quad.Tests
 
             Assert.IsType<AddonProxy>(CPlugInManager.PlugIns.ImportPackage(Path.Combine(root, "none.hsp"), out state));
             Assert.Equal(new[] { false, false, true }, state);
+            Assert.IsType<AddonProxy>(CPlugInManager.Templates.ImportTemplate(Zip(Path.Combine(root, "noversion.hst"), "interface.xml", TemplateInterface), out state).Keys.Single());
+            Assert.Equal(new[] { false, false, true }, state);
         }
 
         [Fact]
@@ -252,6 +255,7 @@ namespace Quad.Tests
             CConfig.AskBeforeDelete = false;
             CConfig.WindowState = 2;
             CConfig.Profile2 = "p2";
+            CConfig.DefaultProject = "site.hs3";
             CConfig.SaveConfigData();
 
             CConfig.LanguageCode = "de";
@@ -259,10 +263,11 @@ namespace Quad.Tests
             CConfig.AskBeforeDelete = true;
             CConfig.WindowState = 1;
             CConfig.Profile2 = null;
+            CConfig.DefaultProject = null;
             CConfig.readConfigData(file);
 
-            Assert.Equal(new object[] { "en", 33.5, false, 2, "p2" },
-                new object[] { CConfig.LanguageCode, CConfig.SubSplitter, CConfig.AskBeforeDelete, CConfig.WindowState, CConfig.Profile2 });
+            Assert.Equal(new object[] { "en", 33.5, false, 2, "p2", "site.hs3" },
+                new object[] { CConfig.LanguageCode, CConfig.SubSplitter, CConfig.AskBeforeDelete, CConfig.WindowState, CConfig.Profile2, CConfig.DefaultProject });
         }
 
         [Fact]
@@ -290,6 +295,20 @@ namespace Quad.Tests
             Assert.True(CMutex.Create(key));
             Assert.True(CMutex.Exist(key));
             CMutex.Free();
+            Assert.False(CMutex.Exist(key));
+
+            // Held by another thread: Create fails, and Free has nothing to release.
+            using (var held = new ManualResetEvent(false))
+            using (var done = new ManualResetEvent(false))
+            {
+                var holder = new Thread(() => { using (var mutex = new Mutex(true, key)) { held.Set(); done.WaitOne(); mutex.ReleaseMutex(); } });
+                holder.Start();
+                held.WaitOne();
+                Assert.False(CMutex.Create(key));
+                CMutex.Free();
+                done.Set();
+                holder.Join();
+            }
         }
 
         [Fact]

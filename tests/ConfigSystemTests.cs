@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using de.welvavia.config_lib;
 using de.welvavia.config_system;
@@ -37,6 +39,33 @@ namespace Quad.Tests
                 form.Close();
             }
             Directory.Delete(port, true);
+        }
+
+        [Fact]
+        public void StartWithAPortPathOutsidePublicOpensTheWindow()
+        {
+            string home = Path.Combine(Path.GetTempPath(), "qcsys_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
+            var info = new ProcessStartInfo("mono", "config_system.exe \"" + home + "\" \"" + home + "\"")
+            {
+                WorkingDirectory = Path.Combine(ConverterRun.Repo, "out", "config_system"),
+                UseShellExecute = false,
+            };
+            info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            info.EnvironmentVariables["XDG_CONFIG_HOME"] = home;
+            info.EnvironmentVariables["PUBLIC"] = Path.Combine(home, "a", "public", "folder", "longer", "than", "the", "port");
+            string log = Path.Combine(home, "info_qcsys.log");
+            using (Process process = Process.Start(info))
+            {
+                for (int i = 0; i < 300 && !process.HasExited && !(File.Exists(log) && File.ReadAllText(log).Contains("Start - Parameters")); i++)
+                    Thread.Sleep(100);
+                bool running = !process.HasExited;
+                if (running)
+                    process.Kill();
+                Assert.True(running);
+            }
+            Assert.Contains("Start - Parameters", File.ReadAllText(log));
+            Directory.Delete(home, true);
         }
     }
 }

@@ -115,6 +115,10 @@ namespace de.welvavia.config_lib
                 xmlwriter.WriteAttributeString("default", CConfig.DefaultCode);
                 xmlwriter.WriteEndElement();
 
+                xmlwriter.WriteStartElement("project");
+                xmlwriter.WriteAttributeString("default", CConfig.DefaultProject);
+                xmlwriter.WriteEndElement();
+
                 xmlwriter.WriteStartElement("sub_splitter");
                 // ToString uses the current culture, and TryParse on read uses it too. Both must
                 // agree for the value to round-trip.

@@ -22,7 +22,7 @@ namespace de.welvavia.config_lib
 		{
 			try
 			{
-				Mutex.OpenExisting(_key);
+				Mutex.OpenExisting(_key).Close();
 				return true;
 			}
 			catch (WaitHandleCannotBeOpenedException)
@@ -42,16 +42,16 @@ namespace de.welvavia.config_lib
 			bool _new = false;
 			try
 			{
-				// Requests initial ownership. If the mutex already existed, this process does not
-				// own it and false is returned.
-				_mutex = new Mutex(true, _key, out _new);
+				// Only a new mutex is acquired, once, and kept until Free. If the mutex already
+				// existed, its handle is closed and false is returned.
+				_mutex = new Mutex(false, _key, out _new);
 				if (_new)
 				{
-					// Acquires the mutex again while already owning it. Free releases it only
-					// once.
 					_mutex.WaitOne();
 					return true;
 				}
+				_mutex.Close();
+				_mutex = null;
 			}
 			catch(Exception e)
 			{

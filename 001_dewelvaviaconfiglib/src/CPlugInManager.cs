@@ -642,6 +642,8 @@ namespace de.welvavia.config_lib
                         break;
                 }
             }
+            // The imported packages were copied to their folders; the extraction goes.
+            Directory.Delete(tempPath, true);
 
             return dict;
         }
@@ -742,6 +744,12 @@ namespace de.welvavia.config_lib
                         }
                     }
                 }
+                else
+                {
+                    Directory.Delete(tempPath, true);
+                    plugin = new AddonProxy(package);
+                    updateProxy = true;
+                }
             }
             else
             {
@@ -813,6 +821,8 @@ namespace de.welvavia.config_lib
                         }
                     }
                 }
+                // The contained packages were imported; their extraction goes.
+                Directory.Delete(tempPath, true);
             }
 
             return dict;
@@ -860,6 +870,8 @@ namespace de.welvavia.config_lib
                 {
                     if (!IsInsideFolder(targetPath, entry.Name))
                     {
+                        // The extraction folder is still empty and goes with the refused package.
+                        Directory.Delete(targetPath, true);
                         throw new InvalidDataException(string.Format("Invalid entry name [{0}]!", entry.Name));
                     }
                 }

@@ -55,9 +55,11 @@ namespace de.welvavia.config_system
             }
             else if (strPortPath.Length > 0) // Fallback: if no Temp path is defined it is derived from the port path
             {
-                // Assumes strPortPath begins with the PUBLIC folder path; the prefix is cut off by
-                // its length, not matched.
-                string[] pathparts = strPortPath.Substring(Environment.GetEnvironmentVariable("PUBLIC").Length).Split(Path.DirectorySeparatorChar );
+                // The PUBLIC folder path is cut off the port path; a port path outside it (or no
+                // PUBLIC) gives no user and application name.
+                string strPublic = Environment.GetEnvironmentVariable("PUBLIC");
+                string[] pathparts = strPublic != null && strPortPath.StartsWith(strPublic, StringComparison.OrdinalIgnoreCase)
+                    ? strPortPath.Substring(strPublic.Length).Split(Path.DirectorySeparatorChar ) : new string[0];
                 
                 if(pathparts.Length > 3) 
                 {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 using System.Windows.Controls;
@@ -54,7 +55,7 @@ namespace hs_client_quad_cam
 
                 attr = xml.GetAttribute("value");
                 if (attr != null)
-                    myValue = double.Parse(attr);
+                    myValue = double.Parse(attr, CultureInfo.InvariantCulture);
             }
         }
 

@@ -46,7 +46,7 @@ namespace hs_client_quad_cam
                 myUrl = xml.GetAttribute("url");
                 if (myUrl != null && myUrl.Length > 0)
                 {
-                    if (!myUrl.ToLower().StartsWith("http://"))
+                    if (!myUrl.ToLower().StartsWith("http://") && !myUrl.ToLower().StartsWith("https://"))
                     {
                         myUrl = "http://" + myUrl;
                     }

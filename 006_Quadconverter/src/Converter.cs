@@ -71,9 +71,13 @@ namespace Quadconverter
             {
                 foreach (FunctionDevice device in function.FunctionDevices)
                 {
-                    // A value of zero or less means no visibility CO is set. Any positive id must
-                    // be in co.lst, or the indexer throws KeyNotFoundException.
-                    if (device.VisibleSlot > 0)
+                    // A value of zero or less means no visibility CO is set. A positive id missing
+                    // from co.lst is logged as a mapping error.
+                    if (device.VisibleSlot > 0 && !InternalToExternalCOs.ContainsKey(device.VisibleSlot))
+                    {
+                        LogCOMappingError(CONumberUsage.DeviceVisible, Logger.ItemType.FunctionDevice, device.ID, device.VisibleSlot);
+                    }
+                    else if (device.VisibleSlot > 0)
                     {
                         long visibleSlot = InternalToExternalCOs[device.VisibleSlot];
                         // Several function devices can share one external CO. Their masks are
@@ -127,16 +131,15 @@ namespace Quadconverter
                                 else
                                     SequencesToUsergroups[device.Device.TplToSlotIDs[i]] = device.UserGroups;
                             }
-                            // This check sits inside the slot loop, so the timer mask is ORed once
-                            // per slot. That repetition is harmless because OR is idempotent.
-                            if (device.Device.HasTimer)
-                            {
-                                if (TimerToUsergroups.ContainsKey(device.Device.TimerID))
-                                    TimerToUsergroups[device.Device.TimerID] = TimerToUsergroups[device.Device.TimerID] | device.UserGroups;
-                                else
-                                    TimerToUsergroups[device.Device.TimerID] = device.UserGroups;
-                            }
 
+                        }
+                        // Once per device, also for a device without slots.
+                        if (device.Device.HasTimer)
+                        {
+                            if (TimerToUsergroups.ContainsKey(device.Device.TimerID))
+                                TimerToUsergroups[device.Device.TimerID] = TimerToUsergroups[device.Device.TimerID] | device.UserGroups;
+                            else
+                                TimerToUsergroups[device.Device.TimerID] = device.UserGroups;
                         }
                     }
                 }
@@ -280,15 +283,20 @@ namespace Quadconverter
             {
                 foreach (long i in r.DevicesToVisibility.Values)
                 {
-                    if (i > 0)
+                    if (i > 0 && !InternalToExternalCOs.ContainsKey(i))
                     {
                         // Like the visible slot above, a positive visibility CO missing from
-                        // co.lst throws rather than logging.
+                        // co.lst is logged.
+                        LogCOMappingError(CONumberUsage.DeviceVisible, Logger.ItemType.Room, r.ID, i);
+                    }
+                    else if (i > 0)
+                    {
+                        // The room mask narrowed by its floors, as for the slots below.
                         long translatedID = InternalToExternalCOs[i];
                         if (COsToUsergroups.ContainsKey(translatedID))
-                            COsToUsergroups[translatedID] = COsToUsergroups[translatedID] | r.UserGroups;
+                            COsToUsergroups[translatedID] = COsToUsergroups[translatedID] | (r.UserGroups & floor.UserGroups & userGroup);
                         else
-                            COsToUsergroups[translatedID] = r.UserGroups;
+                            COsToUsergroups[translatedID] = r.UserGroups & floor.UserGroups & userGroup;
                     }
                 }
                 foreach (Device d in r.DevicesToUsergroup.Keys)
@@ -306,9 +314,9 @@ namespace Quadconverter
                             {
                                 long translatedID = InternalToExternalCOs[d.COActivate];
                                 if (COsToUsergroups.ContainsKey(translatedID))
-                                    COsToUsergroups[translatedID] = COsToUsergroups[translatedID] | r.UserGroups;
+                                    COsToUsergroups[translatedID] = COsToUsergroups[translatedID] | (r.UserGroups & floor.UserGroups & userGroup);
                                 else
-                                    COsToUsergroups[translatedID] = r.UserGroups;
+                                    COsToUsergroups[translatedID] = r.UserGroups & floor.UserGroups & userGroup;
                             }
                             else
                             {

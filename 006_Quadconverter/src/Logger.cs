@@ -15,8 +15,7 @@ using System.Threading;
         const int WaitBetweenFileCreationAttempts = 200; /* miliseconds */
         /// <summary>
         /// Each entry holds error type as an int, key, item type as an int, id and optional text,
-        /// in that order. It is filled even when no error log path is set, and the list itself is
-        /// not locked.
+        /// in that order. It is filled even when no error log path is set, under its own lock.
         /// </summary>
         static readonly List<string[]> failures = new List<string[]>();
         static readonly object errorLocker = new object();
@@ -104,21 +103,23 @@ using System.Threading;
         /// </summary>
         public static void LogError(string message, ErrorType errorType,
                 string key, ItemType itemType, string id, string opt) {
-            failures.Add(new string[] { ((int)errorType).ToString(), key,
-                    ((int)itemType).ToString(), id, opt });
-            switch (errorType) {
-            case ErrorType.Warning:
-                if (Quadconverter.OutputFiles.Project.GlobalStatus
-                        == Quadconverter.OutputFiles.Project.Status.OK) {
+            lock (failures) {
+                failures.Add(new string[] { ((int)errorType).ToString(), key,
+                        ((int)itemType).ToString(), id, opt });
+                switch (errorType) {
+                case ErrorType.Warning:
+                    if (Quadconverter.OutputFiles.Project.GlobalStatus
+                            == Quadconverter.OutputFiles.Project.Status.OK) {
+                        Quadconverter.OutputFiles.Project.GlobalStatus
+                                = Quadconverter.OutputFiles.Project.Status
+                                .Warnings;
+                    }
+                    break;
+                case ErrorType.Fatal:
                     Quadconverter.OutputFiles.Project.GlobalStatus
-                            = Quadconverter.OutputFiles.Project.Status
-                            .Warnings;
+                            = Quadconverter.OutputFiles.Project.Status.Errors;
+                    break;
                 }
-                break;
-            case ErrorType.Fatal:
-                Quadconverter.OutputFiles.Project.GlobalStatus
-                        = Quadconverter.OutputFiles.Project.Status.Errors;
-                break;
             }
             // A missing writer or failed write is swallowed, so logging never ends the conversion.
             // The failure is still kept in Failures.

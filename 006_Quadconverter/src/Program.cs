@@ -160,6 +160,7 @@ using Selsatia.Common.Core.Extension;
                     HSUpload = OutputPath + Program.HSUploadFolder;
                 }
             } catch (Exception ex) {
+                Environment.ExitCode = 1;
                 Logger.LogError(ex.ToString(), Logger.ErrorType.Fatal, "kfexc",
                         Logger.ItemType.None, 0);
             }
@@ -175,9 +176,9 @@ using Selsatia.Common.Core.Extension;
         }
 
         /// <summary>
-        /// Exit codes: 1 is a conversion failure, 11 is a failure while logging it, 2 is a
-        /// status-write failure and 21 is a failure while logging that. The status is written and
-        /// the hook runs even when no project file exists.
+        /// Exit codes: 1 is a configuration or conversion failure, 11 is a failure while logging
+        /// it, 2 is a status-write failure and 21 is a failure while logging that. The status is
+        /// written and the hook runs even when no project file exists.
         /// </summary>
         private static void Process() {
             if (File.Exists(ProjectFile)) {
@@ -244,16 +245,22 @@ using Selsatia.Common.Core.Extension;
         /// </summary>
         private static void RunQuadConfig() {
             var path = @"config\config.exe";
-            var process = new Process();
-            process.StartInfo.FileName = Path.Combine(
-                    Directory.GetParent(Environment.CurrentDirectory)
-                            .ToString(),
-                    path);
-            process.StartInfo.Arguments = "\"-" + HSVersion + "\" " + "\""
-                    + Hs3File + "\" " + "\"" + QuadPath + "\" " + "\""
-                    + SettingsPath + "\"";
-            process.Start();
-            process.WaitForExit();
+            using (var process = new Process()) {
+                process.StartInfo.FileName = Path.Combine(
+                        Directory.GetParent(Environment.CurrentDirectory)
+                                .ToString(),
+                        path);
+                // A trailing backslash is doubled so that it does not escape the closing quote.
+                process.StartInfo.Arguments = "\"-" + HSVersion + "\" " + "\""
+                        + Hs3File + "\" " + "\"" + QuadPath + TrailingBackslashes(QuadPath) + "\" " + "\""
+                        + SettingsPath + TrailingBackslashes(SettingsPath) + "\"";
+                process.Start();
+                process.WaitForExit();
+            }
+        }
+
+        private static string TrailingBackslashes(string path) {
+            return path.Substring(path.TrimEnd('\\').Length);
         }
 
         /// <summary>

@@ -294,11 +294,9 @@ namespace Quadconverter
                     if (function.FunctionDevices != null)
                         foreach (FunctionDevice functiondevice in function.FunctionDevices)
                         {
-                            // The device is looked up by the function device's DeviceID, but the
-                            // message shows the function device's own ID.
                             if (Device.GetDeviceByID(functiondevice.DeviceID, devices) == null)
                             {
-                                Logger.LogError("Konnte Gerät '" + functiondevice.ID + "' für Funktion '" + function.Caption + "' nicht finden.", Logger.ErrorType.Fatal, "kffundevnf", Logger.ItemType.Floor, function.ID);
+                                Logger.LogError("Konnte Gerät '" + functiondevice.DeviceID + "' für Funktion '" + function.Caption + "' nicht finden.", Logger.ErrorType.Fatal, "kffundevnf", Logger.ItemType.Function, function.ID);
                                 valid = false;
                             }
                         }

@@ -175,7 +175,7 @@ namespace Quadconverter.Datatypes
             Url4 = xml.GetAttribute("url4");
             Url5 = xml.GetAttribute("url5");
 
-            this.sb = xml.GetAttribute("sb").ToLower() == "true";
+            this.sb = xml.GetAttribute("sb")?.ToLower() == "true";
 
         }
 
@@ -270,9 +270,8 @@ namespace Quadconverter.Datatypes
             if (true == xml.HasAttributes)
             {
                 Caption = xml.GetAttribute("caption");
-                // The "usetimer" attribute must be present, because ToLower is called on it
-                // directly.
-                hasTimer = xml.GetAttribute("usetimer").ToLower() == "true";
+                // A missing "usetimer" attribute means no timer.
+                hasTimer = xml.GetAttribute("usetimer")?.ToLower() == "true";
                 long.TryParse(xml.GetAttribute("co_enable_timer"), out coActivate);
                 long.TryParse(xml.GetAttribute("timerid"), out timerID);
 

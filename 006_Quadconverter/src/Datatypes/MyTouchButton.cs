@@ -76,9 +76,8 @@ namespace Quadconverter.Datatypes
 				long.TryParse (xml.GetAttribute ("op"), out op);
 				long.TryParse (xml.GetAttribute ("co"), out co);
 				val = xml.GetAttribute ("val");
-				// GetAttribute returns null for a missing "close", so every button element must
-				// carry it or this line throws.
-				close = xml.GetAttribute ("close").ToLower () == "true";
+				// A missing "close" leaves the button open.
+				close = xml.GetAttribute ("close")?.ToLower () == "true";
 
 				int.TryParse (xml.GetAttribute ("urlmode"), out urlMode);
 				Url0 = xml.GetAttribute ("url0");

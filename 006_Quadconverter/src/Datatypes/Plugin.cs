@@ -123,18 +123,19 @@ namespace Quadconverter.Datatypes
                 {
                     xml.MoveToContent();
                     if (xml.IsEmptyElement) return;
-                    // ReadElementContentAsString already moves past the element, so the following
-                    // Read can skip one node. This is harmless here because only leaf elements are
-                    // matched.
-                    while (xml.Read())
+                    // ReadElementContentAsString already moves past the element, so the loop reads
+                    // on only after other nodes.
+                    xml.Read();
+                    while (!xml.EOF)
                     {
                         if (xml.NodeType == XmlNodeType.Element)
                             switch (xml.Name)
                             {
-                                case "id": this.ID = xml.ReadElementContentAsString(); break;
-                                case "name": this.Name = xml.ReadElementContentAsString(); break;
-                                case "version": this.Version = xml.ReadElementContentAsString(); break;
+                                case "id": this.ID = xml.ReadElementContentAsString(); continue;
+                                case "name": this.Name = xml.ReadElementContentAsString(); continue;
+                                case "version": this.Version = xml.ReadElementContentAsString(); continue;
                             }
+                        xml.Read();
                     }
                 }
         }

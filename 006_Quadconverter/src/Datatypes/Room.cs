@@ -168,7 +168,7 @@ namespace Quadconverter.Datatypes
         {
             xml.MoveToContent();
             // A failed parse writes 0 into id, userGroups and floorID, overwriting any earlier
-            // value.
+            // value; the visibility flags fall back to true.
             if (xml.HasAttributes)
             {
                 // Caption
@@ -185,11 +185,14 @@ namespace Quadconverter.Datatypes
                 if (!bool.TryParse(xml.GetAttribute("visible"), out this.isVisible))
                     this.isVisible = true;
                 // Visible in QuadClient
-                bool.TryParse(xml.GetAttribute("qc"), out this.visibleInQC);
+                if (!bool.TryParse(xml.GetAttribute("qc"), out this.visibleInQC))
+                    this.visibleInQC = true;
                 // Visible in iPhone App
-                bool.TryParse(xml.GetAttribute("gipc"), out this.visibleInIPhone);
+                if (!bool.TryParse(xml.GetAttribute("gipc"), out this.visibleInIPhone))
+                    this.visibleInIPhone = true;
                 // Visible in Android App
-                bool.TryParse(xml.GetAttribute("gac"), out this.visibleInAndroid);
+                if (!bool.TryParse(xml.GetAttribute("gac"), out this.visibleInAndroid))
+                    this.visibleInAndroid = true;
                 // Background image
                 BackgroundImage = xml.GetAttribute("bg");
             }

@@ -116,16 +116,18 @@ namespace Quadconverter.Datatypes
                 {
                     xml.MoveToContent();
                     if (xml.IsEmptyElement) return;
-                    while (xml.Read())
+                    xml.Read();
+                    while (!xml.EOF)
                     {
                         if (xml.NodeType == XmlNodeType.Element)
 
                             switch (xml.Name)
                             {
-                                case "id": this.InternalID = xml.ReadElementContentAsString(); break;
-                                case "name": this.Name = xml.ReadElementContentAsString(); break;
-                                case "version": this.Version = xml.ReadElementContentAsString(); break;
+                                case "id": this.InternalID = xml.ReadElementContentAsString(); continue;
+                                case "name": this.Name = xml.ReadElementContentAsString(); continue;
+                                case "version": this.Version = xml.ReadElementContentAsString(); continue;
                             }
+                        xml.Read();
                     }
                 }
         }
@@ -149,10 +151,8 @@ namespace Quadconverter.Datatypes
                             switch (xml.Name)
                             {
                                 case "template":
-                                    // A template element without has_timer throws here; the
-                                    // exception aborts the rest of ReadData and is logged by
-                                    // Create.
-                                    hasTimer = xml.GetAttribute("has_timer").ToLower() == "true";
+                                    // A template element without has_timer has no timer.
+                                    hasTimer = xml.GetAttribute("has_timer")?.ToLower() == "true";
                                     break;
 
                                 case "description":

@@ -74,9 +74,8 @@ namespace dalnetix.UI.Util
 
         public void Stop(bool notify)
         {
-            // Throws NullReferenceException after Dispose, because Dispose clears the timer and
-            // only Start recreates it.
-            timer.Stop();
+            // After Dispose there is no timer to stop until Start recreates it.
+            timer?.Stop();
 
             if (notify)
             {
@@ -90,6 +89,8 @@ namespace dalnetix.UI.Util
         private void CreateTimer()
         {
             timer = new Timer(period.TotalMilliseconds);
+            // A recreated timer is closed again by the next Dispose.
+            disposed = false;
 
             timer.Elapsed += OnTimerElapsed;
         }

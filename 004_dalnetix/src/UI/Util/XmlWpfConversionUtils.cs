@@ -14,19 +14,19 @@ namespace dalnetix.UI.Util
         {
             if (!string.IsNullOrEmpty(definition))
             {
-                // "4" gives 4 on all sides; "4,2" gives left/right 4 and top/bottom 2; three parts
-                // throw IndexOutOfRangeException.
+                // "4" gives 4 on all sides; "4,2" gives left/right 4 and top/bottom 2; a missing
+                // fourth part (bottom) is 0.
                 string[] numbers = definition.Split(Separators);
 
                 if (numbers.Length > 0)
                 {
-                    double[] values = new double[numbers.Length];
+                    double[] values = new double[Math.Max(numbers.Length, 4)];
 
                     for (int i = 0; i < numbers.Length; i++)
                     {
                         // Unparsable parts become 0 and negatives become positive, so "-3" gives
-                        // 3; parsing uses the current culture.
-                        double.TryParse(numbers[i], out values[i]);
+                        // 3; parsing uses the invariant culture, as for figure lengths.
+                        double.TryParse(numbers[i], NumberStyles.Float, CultureInfo.InvariantCulture, out values[i]);
                         values[i] = Math.Abs(values[i]);
                     }
 
