@@ -304,10 +304,16 @@ namespace Quad.Tests
                 var holder = new Thread(() => { using (var mutex = new Mutex(true, key)) { held.Set(); done.WaitOne(); mutex.ReleaseMutex(); } });
                 holder.Start();
                 held.WaitOne();
-                Assert.False(CMutex.Create(key));
-                CMutex.Free();
-                done.Set();
-                holder.Join();
+                try
+                {
+                    Assert.False(CMutex.Create(key));
+                    CMutex.Free();
+                }
+                finally
+                {
+                    done.Set();
+                    holder.Join();
+                }
             }
         }
 
