@@ -320,7 +320,7 @@ namespace Quad.Tests
         [Fact]
         public void ShippedLanguageFileListsGermanAndEnglishAndTranslates()
         {
-            string file = Path.Combine(Path.GetDirectoryName(SourceFile()), "..", "002_dewelvaviaconfigsystem", "language.xml");
+            string file = Path.Combine(Path.GetDirectoryName(SourceFile()), "..", "de.welvavia.config_system", "language.xml");
             CLanguages.Lng.Init(file);
             Assert.Equal(new[] { "de", "en" }, CLanguages.Lng.Data.Select(l => l.Code));
 
