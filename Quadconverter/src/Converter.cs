@@ -91,17 +91,17 @@ namespace Quadconverter
                     //functions dont have pushbuttons,lightscenes,pause,..., those belong  to devices
                     if (device.Device != null)
                     {
-                        foreach (Slot i in device.Device.TplToSlotIDs.Keys)
+                        foreach (Slot slot in device.Device.TplToSlotIDs.Keys)
                         {
                             // Only CONum and COText slots are KO ids that need translation.
                             // Scene and sequence slots are keyed by their internal id.
-                            if ((i.Type == Slot.SlotType.CONum) || (i.Type == Slot.SlotType.COText))
+                            if ((slot.Type == Slot.SlotType.CONum) || (slot.Type == Slot.SlotType.COText))
                             {
-                                if (device.Device.TplToSlotIDs[i] > 0)
+                                if (device.Device.TplToSlotIDs[slot] > 0)
                                 {
-                                    if (InternalToExternalCOs.ContainsKey(device.Device.TplToSlotIDs[i]))
+                                    if (InternalToExternalCOs.ContainsKey(device.Device.TplToSlotIDs[slot]))
                                     {
-                                        long translatedID = InternalToExternalCOs[device.Device.TplToSlotIDs[i]];
+                                        long translatedID = InternalToExternalCOs[device.Device.TplToSlotIDs[slot]];
                                         if (COsToUsergroups.ContainsKey(translatedID))
                                             COsToUsergroups[translatedID] = COsToUsergroups[translatedID] | device.UserGroups;
                                         else
@@ -109,27 +109,27 @@ namespace Quadconverter
                                     }
                                     else
                                     {
-                                        LogCOMappingError(1, Logger.ItemType.FunctionDevice, device.ID, device.Device.TplToSlotIDs[i]);
+                                        LogCOMappingError(1, Logger.ItemType.FunctionDevice, device.ID, device.Device.TplToSlotIDs[slot]);
                                     }
                                 }
                             }
 
-                            if (i.Type == Slot.SlotType.Scene)
+                            if (slot.Type == Slot.SlotType.Scene)
                             {
                                 // Keys here are untranslated internal ids.
                                 // TranslateInternalToExternalScenes runs later, so the mapping
                                 // happens at lookup time.
-                                if (ScenesToUsergroups.ContainsKey(device.Device.TplToSlotIDs[i]))
-                                    ScenesToUsergroups[device.Device.TplToSlotIDs[i]] = ScenesToUsergroups[device.Device.TplToSlotIDs[i]] | device.UserGroups;
+                                if (ScenesToUsergroups.ContainsKey(device.Device.TplToSlotIDs[slot]))
+                                    ScenesToUsergroups[device.Device.TplToSlotIDs[slot]] = ScenesToUsergroups[device.Device.TplToSlotIDs[slot]] | device.UserGroups;
                                 else
-                                    ScenesToUsergroups[device.Device.TplToSlotIDs[i]] = device.UserGroups;
+                                    ScenesToUsergroups[device.Device.TplToSlotIDs[slot]] = device.UserGroups;
                             }
-                            if (i.Type == Slot.SlotType.Sequence)
+                            if (slot.Type == Slot.SlotType.Sequence)
                             {
-                                if (SequencesToUsergroups.ContainsKey(device.Device.TplToSlotIDs[i]))
-                                    SequencesToUsergroups[device.Device.TplToSlotIDs[i]] = SequencesToUsergroups[device.Device.TplToSlotIDs[i]] | device.UserGroups;
+                                if (SequencesToUsergroups.ContainsKey(device.Device.TplToSlotIDs[slot]))
+                                    SequencesToUsergroups[device.Device.TplToSlotIDs[slot]] = SequencesToUsergroups[device.Device.TplToSlotIDs[slot]] | device.UserGroups;
                                 else
-                                    SequencesToUsergroups[device.Device.TplToSlotIDs[i]] = device.UserGroups;
+                                    SequencesToUsergroups[device.Device.TplToSlotIDs[slot]] = device.UserGroups;
                             }
 
                         }
@@ -270,29 +270,29 @@ namespace Quadconverter
         /// </summary>
         public static void MapCOsToUserGroups(Floor floor, ulong userGroup)
         {
-            foreach (Floor l in floor.ChildFloors)
+            foreach (Floor childFloor in floor.ChildFloors)
             {
                 // The child recurses with its own mask already ANDed in. Its stored UserGroups are
                 // narrowed only after the recursion returns.
-                MapCOsToUserGroups(l, userGroup & l.UserGroups);
+                MapCOsToUserGroups(childFloor, userGroup & childFloor.UserGroups);
 
                 //Beim ersten Durchlauf auf dem Root Floor bekommt dieses den Wert 0xFFFFFFFFFFFFFFFF respektive die passende Roles/User Gruppe, bei allen darauf folgenden Aufrufen werden aber die Werte der Usergruppen an den FloorChilds geupdated, wo notwendig.
-                l.UserGroups = l.UserGroups & (userGroup & l.UserGroups);
+                childFloor.UserGroups = childFloor.UserGroups & (userGroup & childFloor.UserGroups);
             }
             foreach (Room r in floor.ChildRooms)
             {
-                foreach (long i in r.DevicesToVisibility.Values)
+                foreach (long visibleCO in r.DevicesToVisibility.Values)
                 {
-                    if (i > 0 && !InternalToExternalCOs.ContainsKey(i))
+                    if (visibleCO > 0 && !InternalToExternalCOs.ContainsKey(visibleCO))
                     {
                         // Like the visible slot above, a positive visibility CO missing from
                         // co.lst is logged.
-                        LogCOMappingError(CONumberUsage.DeviceVisible, Logger.ItemType.Room, r.ID, i);
+                        LogCOMappingError(CONumberUsage.DeviceVisible, Logger.ItemType.Room, r.ID, visibleCO);
                     }
-                    else if (i > 0)
+                    else if (visibleCO > 0)
                     {
                         // The room mask narrowed by its floors, as for the slots below.
-                        long translatedID = InternalToExternalCOs[i];
+                        long translatedID = InternalToExternalCOs[visibleCO];
                         if (COsToUsergroups.ContainsKey(translatedID))
                             COsToUsergroups[translatedID] = COsToUsergroups[translatedID] | (r.UserGroups & floor.UserGroups & userGroup);
                         else
@@ -324,16 +324,16 @@ namespace Quadconverter
                             }
                         }
                     }
-                    foreach (Slot i in d.TplToSlotIDs.Keys)
+                    foreach (Slot slot in d.TplToSlotIDs.Keys)
                     {
-                        if ((i.Type == Slot.SlotType.CONum) || (i.Type == Slot.SlotType.COText))
+                        if ((slot.Type == Slot.SlotType.CONum) || (slot.Type == Slot.SlotType.COText))
                         {
-                            if (d.TplToSlotIDs[i] > 0)
+                            if (d.TplToSlotIDs[slot] > 0)
                             {
-                                if (InternalToExternalCOs.ContainsKey(d.TplToSlotIDs[i]))
+                                if (InternalToExternalCOs.ContainsKey(d.TplToSlotIDs[slot]))
                                 {
                                     //returns the current external co for the slot, meaning "translate"
-                                    long translatedID = InternalToExternalCOs[d.TplToSlotIDs[i]];
+                                    long translatedID = InternalToExternalCOs[d.TplToSlotIDs[slot]];
                                     // Slot masks merged across rooms by OR, so a CO shared by two
                                     // rooms is open to the groups of either.
                                     if (COsToUsergroups.ContainsKey(translatedID))
@@ -343,24 +343,24 @@ namespace Quadconverter
                                 }
                                 else
                                 {
-                                    LogCOMappingError(5, Logger.ItemType.Device, d.ID, d.TplToSlotIDs[i]);
+                                    LogCOMappingError(5, Logger.ItemType.Device, d.ID, d.TplToSlotIDs[slot]);
                                 }
                             }
                         }
 
-                        if (i.Type == Slot.SlotType.Scene)
+                        if (slot.Type == Slot.SlotType.Scene)
                         {
-                            if (ScenesToUsergroups.ContainsKey(d.TplToSlotIDs[i]))
-                                ScenesToUsergroups[d.TplToSlotIDs[i]] = ScenesToUsergroups[d.TplToSlotIDs[i]] | (r.DevicesToUsergroup[d] & r.UserGroups & floor.UserGroups & userGroup); //conglomerate the userroles
+                            if (ScenesToUsergroups.ContainsKey(d.TplToSlotIDs[slot]))
+                                ScenesToUsergroups[d.TplToSlotIDs[slot]] = ScenesToUsergroups[d.TplToSlotIDs[slot]] | (r.DevicesToUsergroup[d] & r.UserGroups & floor.UserGroups & userGroup); //conglomerate the userroles
                             else
-                                ScenesToUsergroups[d.TplToSlotIDs[i]] = r.DevicesToUsergroup[d] & r.UserGroups & floor.UserGroups & userGroup;
+                                ScenesToUsergroups[d.TplToSlotIDs[slot]] = r.DevicesToUsergroup[d] & r.UserGroups & floor.UserGroups & userGroup;
                         }
-                        if (i.Type == Slot.SlotType.Sequence)
+                        if (slot.Type == Slot.SlotType.Sequence)
                         {
-                            if (SequencesToUsergroups.ContainsKey(d.TplToSlotIDs[i]))
-                                SequencesToUsergroups[d.TplToSlotIDs[i]] = SequencesToUsergroups[d.TplToSlotIDs[i]] | (r.DevicesToUsergroup[d] & r.UserGroups & floor.UserGroups & userGroup); //conglomerate the userroles
+                            if (SequencesToUsergroups.ContainsKey(d.TplToSlotIDs[slot]))
+                                SequencesToUsergroups[d.TplToSlotIDs[slot]] = SequencesToUsergroups[d.TplToSlotIDs[slot]] | (r.DevicesToUsergroup[d] & r.UserGroups & floor.UserGroups & userGroup); //conglomerate the userroles
                             else
-                                SequencesToUsergroups[d.TplToSlotIDs[i]] = r.DevicesToUsergroup[d] & r.UserGroups & floor.UserGroups & userGroup;
+                                SequencesToUsergroups[d.TplToSlotIDs[slot]] = r.DevicesToUsergroup[d] & r.UserGroups & floor.UserGroups & userGroup;
                         }
 
                     }
