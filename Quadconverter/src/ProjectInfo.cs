@@ -82,12 +82,12 @@ namespace Quadconverter {
 
         public string CustomVersion {
             get {
-                var version = assembly.GetName();
+                var assemblyName = assembly.GetName();
                 return string.Format("{0}.{1}.{2:D4}{3:D2}",
-                                           version.Version.Major,
-                                           version.Version.Minor,
-                                           version.Version.Build,
-                                           version.Version.Revision);
+                                           assemblyName.Version.Major,
+                                           assemblyName.Version.Minor,
+                                           assemblyName.Version.Build,
+                                           assemblyName.Version.Revision);
             }
         }
 
