@@ -110,15 +110,12 @@ using Selsatia.Common.Core.Extension;
                         }
                         IgnorePasswordPolicy = ignorePasswordPolicy;
                     }
-                    ;
                     if (args.Length > 5) {
                         LanguageCode = args[5];
                     }
-                    ;
                     if (args.Length > 4) {
                         SettingsPath = settingsPath = args[4];
                     }
-                    ;
                     // A settings folder that does not exist sends the logs to the working
                     // directory, because Path.Combine with an empty string returns the bare file
                     // name.

@@ -18,7 +18,7 @@ namespace Quadconverter
         private static readonly IPasswordValidator PasswordValidator = new PasswordValidator();
 
         /// <summary>
-        /// Validate the complelte project.
+        /// Validate the complete project.
         /// </summary>
         /// <returns>Returns true if data are valid.</returns>
         internal static bool Validate()
@@ -368,8 +368,8 @@ namespace Quadconverter
                     if (pi.InstanceCount > 0)
                     {
                         // Index n counts the instances whose usergroup bit n-1 is set. Index 0
-                        // evaluates to (2>>1... actually (2<<-1)/2) and is skipped by the loop
-                        // over indices 1 to 60 below.
+                        // tests the mask (2 << -1) / 2 and is skipped by the loop over indices
+                        // 1 to 60 below.
                         int[] ug = new int[61];
                         int ugMax = 0;
 
