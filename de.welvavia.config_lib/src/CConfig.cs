@@ -83,14 +83,14 @@ namespace de.welvavia.config_lib
         /// <param name="_file">the filename</param>
         public static void MoveLocalSetting(string _base, string _file)
         {
-            string _f = Path.Combine(_base, _file);
-            if (File.Exists(_f))
+            string _localFile = Path.Combine(_base, _file);
+            if (File.Exists(_localFile))
             {
                 try
                 {
                     // Move throws if the target already exists. The error is logged and the local
                     // file stays.
-                    File.Move(_f, Path.Combine(CConfig.SettingsPath, _file));
+                    File.Move(_localFile, Path.Combine(CConfig.SettingsPath, _file));
                 }
                 catch (Exception e)
                 {

@@ -227,12 +227,12 @@ namespace de.welvavia.config_lib
                     // Path.Combine yields dirs[i] unchanged.
                     if (!dirs[i].Equals(".") && !dirs[i].Equals(".."))
                     {
-                        string path2 = Path.Combine(dataPath, dirs[i]);
-                        DirectoryInfo dirInfo = new DirectoryInfo(path2);
+                        string pluginDir = Path.Combine(dataPath, dirs[i]);
+                        DirectoryInfo dirInfo = new DirectoryInfo(pluginDir);
 
                         CBasePlugIn pluginHead = null;
 
-                        string file = Path.Combine(path2, "version.xml");
+                        string file = Path.Combine(pluginDir, "version.xml");
                         if (File.Exists(file))
                         {
                             // A directory without version.xml, or with one that fails to parse, is
@@ -351,11 +351,11 @@ namespace de.welvavia.config_lib
 
                     if (node != null)
                     {
-                        bool b = false;
+                        bool supportGipc = false;
 
-                        if (Boolean.TryParse(node.InnerText, out b))
+                        if (Boolean.TryParse(node.InnerText, out supportGipc))
                         {
-                            plugin.SupportGIPC = b;
+                            plugin.SupportGIPC = supportGipc;
                         }
                     }
 
@@ -436,9 +436,9 @@ namespace de.welvavia.config_lib
                             case "template":
 
                                 string has_timer = reader.GetAttribute("has_timer");
-                                bool b = false;
-                                Boolean.TryParse(has_timer, out b);
-                                template.HasTimer = b;
+                                bool hasTimer = false;
+                                Boolean.TryParse(has_timer, out hasTimer);
+                                template.HasTimer = hasTimer;
 
                                 template.FunctionKey = reader.GetAttribute("function_key");
 
@@ -539,11 +539,11 @@ namespace de.welvavia.config_lib
 
                             case "subtemplate":
 
-                                string _tmp = reader.GetAttribute("text");
+                                string _subTemplate = reader.GetAttribute("text");
 
-                                if (_tmp != null)
+                                if (_subTemplate != null)
                                 {
-                                    template.SubTemplates.Add(CTranslate.Lng.Translate(_tmp));
+                                    template.SubTemplates.Add(CTranslate.Lng.Translate(_subTemplate));
                                 }
 
                                 break;
@@ -685,13 +685,13 @@ namespace de.welvavia.config_lib
                         {
                             for (int i = 0; i < items.Count; i++)
                             {
-                                CBasePlugIn apl = items[i];
-                                if (plugin.InternalID.Equals(apl.InternalID))
+                                CBasePlugIn installed = items[i];
+                                if (plugin.InternalID.Equals(installed.InternalID))
                                 {
                                     exists = true;
                                     // Versions starting with "DEV_" always prompt, even when they
                                     // equal the installed one.
-                                    if (!plugin.Version.Equals(apl.Version) || plugin.Version.StartsWith("DEV_"))
+                                    if (!plugin.Version.Equals(installed.Version) || plugin.Version.StartsWith("DEV_"))
                                     {
                                         //Ask for update of template.
                                         var msg = string.Format(CTranslate.Lng.Translate("#msg.tpl.exists"),
@@ -833,17 +833,17 @@ namespace de.welvavia.config_lib
             string tempPath = Path.Combine(Path.GetTempPath(), TempBasePath);
             // A random subfolder per extraction keeps parallel or leftover imports from mixing
             // files.
-            string tempPath2 = Path.Combine(tempPath, Path.GetRandomFileName());
-            if (Directory.Exists(tempPath2))
+            string extractionPath = Path.Combine(tempPath, Path.GetRandomFileName());
+            if (Directory.Exists(extractionPath))
             {
-                Directory.Delete(tempPath2, true);
+                Directory.Delete(extractionPath, true);
             }
-            if (!Directory.Exists(tempPath2))
+            if (!Directory.Exists(extractionPath))
             {
-                Directory.CreateDirectory(tempPath2);
+                Directory.CreateDirectory(extractionPath);
             }
 
-            return tempPath2;
+            return extractionPath;
         }
 
         private static bool IsFolderName(string name)
