@@ -139,9 +139,9 @@ namespace de.welvavia.config_lib
             string path, pathDefault;
             // Previews are PNG files named "prev_" plus the language code. For example, "de" gives
             // thumbs\prev_de.png.
-            string helpDir = System.IO.Path.Combine(this.FilePath, "thumbs");
-            path = System.IO.Path.Combine(helpDir, "prev_" + CConfig.LanguageCode + ".png");
-            pathDefault = System.IO.Path.Combine(helpDir, "prev_" + CConfig.DefaultCode + ".png");
+            string thumbsDir = System.IO.Path.Combine(this.FilePath, "thumbs");
+            path = System.IO.Path.Combine(thumbsDir, "prev_" + CConfig.LanguageCode + ".png");
+            pathDefault = System.IO.Path.Combine(thumbsDir, "prev_" + CConfig.DefaultCode + ".png");
 
             return System.IO.File.Exists(path) ? path : pathDefault;
         }
@@ -179,12 +179,12 @@ namespace de.welvavia.config_lib
                 }
 
                 // COPY SOURCE FILE
-                string metadataFile = System.IO.Path.Combine(destSrc, file + System.IO.Path.GetExtension(srcFile));
+                string destFile = System.IO.Path.Combine(destSrc, file + System.IO.Path.GetExtension(srcFile));
                 // Copying a file onto itself would throw, so the copy is skipped when the source
                 // is already in place.
-                if (!srcFile.Equals(metadataFile))
+                if (!srcFile.Equals(destFile))
                 {
-                    System.IO.File.Copy(srcFile, metadataFile, true);
+                    System.IO.File.Copy(srcFile, destFile, true);
                 }
 
                 // UPDATE FILE PATH

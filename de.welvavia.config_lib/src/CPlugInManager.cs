@@ -788,9 +788,9 @@ namespace de.welvavia.config_lib
         /// Import of contained packages in container files.
         /// </summary>
         /// <param name="package">The container file.</param>
-        /// <param name="type">Type of the packages to be imported.</param>
+        /// <param name="extension">Type of the packages to be imported.</param>
         /// <returns>Information mapping packages and import states.</returns>
-        private IDictionary<CBasePlugIn, bool[]> ImportContainedPackages(string package, string type)
+        private IDictionary<CBasePlugIn, bool[]> ImportContainedPackages(string package, string extension)
         {
             IDictionary<CBasePlugIn, bool[]> dict = new Dictionary<CBasePlugIn, bool[]>();
             if (File.Exists(package))
@@ -811,7 +811,7 @@ namespace de.welvavia.config_lib
                     {
                         // Entries that would resolve outside the extraction folder are skipped
                         // here rather than failing the whole import.
-                        if (entry.Name.EndsWith(type) && IsInsideFolder(tempPath, entry.Name))
+                        if (entry.Name.EndsWith(extension) && IsInsideFolder(tempPath, entry.Name))
                         {
                             fz.ExtractZip(package, tempPath, entry.Name);
                             // Contained packages always go to the Symbols manager, whatever the
@@ -906,12 +906,12 @@ namespace de.welvavia.config_lib
         /// <param name="plugin">The template to delete. </param>
         public bool Delete(CBasePlugIn plugin)
         {
-            bool end = false;
+            bool deleted = false;
             // The ID is combined into a path below, so an ID that is not a plain folder name is
             // refused before anything is deleted.
             if (!IsFolderName(plugin.InternalID))
             {
-                return end;
+                return deleted;
             }
             // FilePath is rebuilt from dataPath and the ID rather than trusting the stored value.
             plugin.FilePath = Path.Combine(dataPath, plugin.InternalID);
@@ -921,16 +921,16 @@ namespace de.welvavia.config_lib
 
                 if (ShowDeletionConfirmationDialog(template))
                 {
-                    end = DeleteTemplate(template);
+                    deleted = DeleteTemplate(template);
                 }
             }
             else if (plugin is CPluginTemplate)
             {
-                CPluginTemplate config = plugin as CPluginTemplate;
+                CPluginTemplate pluginTemplate = plugin as CPluginTemplate;
 
-                if (ShowDeletionConfirmationDialog(config))
+                if (ShowDeletionConfirmationDialog(pluginTemplate))
                 {
-                    end = DeletePlugin(config);
+                    deleted = DeletePlugin(pluginTemplate);
                 }
             }
             else if (plugin is SymbolsPackage &&
@@ -940,10 +940,10 @@ namespace de.welvavia.config_lib
 
                 if (ShowDeletionConfirmationDialog(package))
                 {
-                    end = DeleteImages(package);
+                    deleted = DeleteImages(package);
                 }
             }
-            return end;
+            return deleted;
         }
 
         private bool ShowDeletionConfirmationDialog(CBasePlugIn plugin)
