@@ -43,14 +43,12 @@ namespace de.welvavia.config_lib
                         break;
                     }
 
-                    string _node;
                     if (_xml.NodeType == XmlNodeType.Element)
                     {
                         switch (_xml.Name)
                         {
                             case "icon":
-                                _node = _xml.GetAttribute("name");
-                                _icons.Add(_node);
+                                _icons.Add(_xml.GetAttribute("name"));
                                 break;
                         }
                     }
