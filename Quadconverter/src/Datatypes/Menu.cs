@@ -8,8 +8,8 @@ namespace Quadconverter.Datatypes
 	/// </summary>
 	public class Menu
 	{
-		string text1;
-		string text2;
+		string line1;
+		string line2;
 		string val;
 		string appURL_iPhone;
 		string downloadURL_iPhone;
@@ -67,13 +67,13 @@ namespace Quadconverter.Datatypes
 		Menu (string id, string caption, string icon) : this ()
 		{
 			ID = id;
-			text1 = caption;
+			line1 = caption;
 			Icon = icon;
 		}
 
 		internal string ID { get; private set; }
 
-		internal string Caption { get { return text1; } }
+		internal string Caption { get { return line1; } }
 
 		internal string Icon { get; private set; }
 
@@ -117,8 +117,8 @@ namespace Quadconverter.Datatypes
 		{
 			if (xml.HasAttributes) {
 				ID = xml.GetAttribute ("id");
-				text1 = xml.GetAttribute ("line1");
-				text2 = xml.GetAttribute ("line2");
+				line1 = xml.GetAttribute ("line1");
+				line2 = xml.GetAttribute ("line2");
 				Icon = xml.GetAttribute ("img");
 				int.TryParse (xml.GetAttribute ("list"), out list);
 				ulong.TryParse (xml.GetAttribute ("usergrps"), out userGroups);
@@ -190,8 +190,8 @@ namespace Quadconverter.Datatypes
 		{
 			xml.WriteStartElement ("mnu_item");
 
-			xml.WriteAttributeString ("txt1", text1);
-			xml.WriteAttributeString ("txt2", text2);
+			xml.WriteAttributeString ("txt1", line1);
+			xml.WriteAttributeString ("txt2", line2);
 			xml.WriteAttributeString ("ico", Icon);
 			xml.WriteAttributeString ("group", UserGroups.ToString ());
 
@@ -331,7 +331,7 @@ namespace Quadconverter.Datatypes
 
 		public override string ToString()
 		{
-			return text1 + " [" + ID + "]";
+			return line1 + " [" + ID + "]";
 		}
 	}
 }

@@ -84,15 +84,15 @@ namespace Quadconverter.Datatypes
             plugin.ID = id;
 
             // Header
-            string truepath = Path.Combine(path, "version.xml");
+            string headerPath = Path.Combine(path, "version.xml");
             try
             {
-                Logger.LogInfo("START readPluginHeader (" + truepath + ")");
-                plugin.ReadHeader(truepath);
+                Logger.LogInfo("START readPluginHeader (" + headerPath + ")");
+                plugin.ReadHeader(headerPath);
             }
             catch (Exception ex)
             {
-                Logger.LogError("Error reading Plugin's [" + truepath + "]: " + ex.ToString(), Logger.ErrorType.Warning, "kwpluread", Logger.ItemType.None, 0);
+                Logger.LogError("Error reading Plugin's [" + headerPath + "]: " + ex.ToString(), Logger.ErrorType.Warning, "kwpluread", Logger.ItemType.None, 0);
             }
 
             // Data

@@ -91,9 +91,9 @@ namespace Quadconverter.Datatypes
                 this.Quadrant2Position = pos;
             if (long.TryParse(xml.GetAttribute("quad_3_pos"), out pos))
                 this.Quadrant3Position = pos;
-            ulong uPos;
-            if (ulong.TryParse(xml.GetAttribute("usergrps"), out uPos))
-                 this.UserGroups = uPos;
+            ulong userGroups;
+            if (ulong.TryParse(xml.GetAttribute("usergrps"), out userGroups))
+                 this.UserGroups = userGroups;
 
             //<plugin_instance id="1" parent="245" caption="DimLight" usergrps="1"
             //project="245_1.xml" userdef="userdef1.dat" quad_3="0" quad_2="0" visibleinqc="1"
@@ -109,9 +109,9 @@ namespace Quadconverter.Datatypes
             // If gac is absent, Android visibility follows the iPhone setting instead of
             // defaulting to true.
             visibleInAndroid = (visAndroid == null ? visibleInIPhone : visAndroid.ToLower() == "true");
-            long dummy;
-            if (long.TryParse(xml.GetAttribute("coCallPlugIn"), out dummy))
-                CoCallPlugIn = dummy;
+            long coCallPlugIn;
+            if (long.TryParse(xml.GetAttribute("coCallPlugIn"), out coCallPlugIn))
+                CoCallPlugIn = coCallPlugIn;
         }
 
         /// <summary>

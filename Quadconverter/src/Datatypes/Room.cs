@@ -138,12 +138,12 @@ namespace Quadconverter.Datatypes
 
         #region Public Static Methods
 
-        public static Room GetRoomByID(long id, ICollection<Room> floors)
+        public static Room GetRoomByID(long id, ICollection<Room> rooms)
         {
-            if (floors == null) return null;
+            if (rooms == null) return null;
             else
             {
-                return floors.FirstOrDefault(x => x.ID == id);
+                return rooms.FirstOrDefault(x => x.ID == id);
             }
         }
 

@@ -80,15 +80,15 @@ namespace Quadconverter.Datatypes
             template.ID = id;
 
             // Header
-            string truepath = Path.Combine(path, "version.xml");
+            string headerPath = Path.Combine(path, "version.xml");
             try
             {
-                Logger.LogInfo("START readTemplateHeader (" + truepath + ")");
-                template.ReadHeader(truepath);
+                Logger.LogInfo("START readTemplateHeader (" + headerPath + ")");
+                template.ReadHeader(headerPath);
             }
             catch (Exception ex)
             {
-                Logger.LogError("Error reading Template's [" + truepath + "]: " + ex.ToString(), Logger.ErrorType.Warning, "kwtemread", Logger.ItemType.None, 0);
+                Logger.LogError("Error reading Template's [" + headerPath + "]: " + ex.ToString(), Logger.ErrorType.Warning, "kwtemread", Logger.ItemType.None, 0);
             }
 
             // Data
@@ -215,14 +215,14 @@ namespace Quadconverter.Datatypes
                                     break;
 
                                 case "action":
-                                    Action plugIn = new Action();
-                                    plugIn.Text = xml.GetAttribute("text");
-                                    plugIn.Used_param = xml.GetAttribute("used_param");
+                                    Action action = new Action();
+                                    action.Text = xml.GetAttribute("text");
+                                    action.Used_param = xml.GetAttribute("used_param");
                                     // used_on is read only when used_param is given.
-                                    if (!string.IsNullOrEmpty(plugIn.Used_param))
-                                        plugIn.Used_on = xml.GetAttribute("used_on");
-                                    currentAction = plugIn;
-                                    Actions.Add(plugIn);
+                                    if (!string.IsNullOrEmpty(action.Used_param))
+                                        action.Used_on = xml.GetAttribute("used_on");
+                                    currentAction = action;
+                                    Actions.Add(action);
                                     break;
 
                                 case "cmd":
@@ -261,14 +261,14 @@ namespace Quadconverter.Datatypes
                                     break;
 
                                 case "internal":
-                                    Slot item2 = new Slot();
-                                    item2.ID = xml.GetAttribute("id");
-                                    item2.Connector = xml.GetAttribute("connect");
-                                    item2.DType = xml.GetAttribute("dtype");
-                                    item2.Generated = true;
-                                    item2.Template = this;
-                                    item2.Required = false;
-                                    Slots.Add(item2);
+                                    Slot internalSlot = new Slot();
+                                    internalSlot.ID = xml.GetAttribute("id");
+                                    internalSlot.Connector = xml.GetAttribute("connect");
+                                    internalSlot.DType = xml.GetAttribute("dtype");
+                                    internalSlot.Generated = true;
+                                    internalSlot.Template = this;
+                                    internalSlot.Required = false;
+                                    Slots.Add(internalSlot);
                                     break;
 
                                 case "hslogic":
