@@ -195,15 +195,15 @@ namespace Quadconverter.OutputFiles
             {
                 Logger.LogInfo("CHECK MyTouch buttons");
                 string iconname;
-                foreach (MyTouchButtons myTouchButton in myTouchButtons)
+                foreach (MyTouchButtons buttonSet in myTouchButtons)
                 {
-                    foreach (MyTouchButton myTouchButton2 in myTouchButton.Buttons)
+                    foreach (MyTouchButton button in buttonSet.Buttons)
                     {
-                        iconname = myTouchButton2.Icon;
+                        iconname = button.Icon;
                         if (!designIcons.Contains(iconname))
                         {
-                            Logger.LogError("Konnte Icon '" + iconname + "' ' in Design '" + design + "' für Button '" + myTouchButton2.Caption + "' nicht finden.", Logger.ErrorType.Warning, "kwbutimgnf",
-                             Logger.ItemType.Menu, myTouchButton2.ID);
+                            Logger.LogError("Konnte Icon '" + iconname + "' ' in Design '" + design + "' für Button '" + button.Caption + "' nicht finden.", Logger.ErrorType.Warning, "kwbutimgnf",
+                             Logger.ItemType.Menu, button.ID);
                             result++;
                         }
                     }
@@ -445,11 +445,11 @@ namespace Quadconverter.OutputFiles
         static void WriteTags(XmlTextWriter xml)
         {
             xml.WriteStartElement("tags");
-            List<long> usergroups = new List<long>(Converter.COsToUsergroups.Keys);
+            List<long> externalCOs = new List<long>(Converter.COsToUsergroups.Keys);
             bool co_is_external;
             foreach (long ko in Converter.InternalToExternalCOs.Keys)
             {
-                co_is_external = usergroups.Contains(Converter.InternalToExternalCOs[ko]);
+                co_is_external = externalCOs.Contains(Converter.InternalToExternalCOs[ko]);
                 if (co_is_external)
                 {
                     xml.WriteStartElement("tag");

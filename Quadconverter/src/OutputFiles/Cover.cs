@@ -39,7 +39,7 @@ namespace Quadconverter.OutputFiles
         /// </summary>
         internal static void Read(XmlReader xml)
         {
-            long id;
+            long co;
             xml.MoveToContent();
             while (xml.Read())
             {
@@ -50,13 +50,13 @@ namespace Quadconverter.OutputFiles
                         {
                             case "qcheader":
                                 // Read temperature COs
-                                if (long.TryParse(xml.GetAttribute("co1"), out id))
+                                if (long.TryParse(xml.GetAttribute("co1"), out co))
                                 {
-                                    QCHeader_co1 = id;
+                                    QCHeader_co1 = co;
                                 }
-                                if (long.TryParse(xml.GetAttribute("co2"), out id))
+                                if (long.TryParse(xml.GetAttribute("co2"), out co))
                                 {
-                                    QCHeader_co2 = id;
+                                    QCHeader_co2 = co;
                                 }
                                 break;
                             case "bgimages":

@@ -38,12 +38,12 @@ namespace Quadconverter.OutputFiles
             {
                 if (fkt.FunctionDevices != null)
                 {
-                    foreach (FunctionDevice function in fkt.FunctionDevices)
+                    foreach (FunctionDevice functionDevice in fkt.FunctionDevices)
                     {
-                        Device device = Device.GetDeviceByID(function.DeviceID, Devices.Instances);
+                        Device device = Device.GetDeviceByID(functionDevice.DeviceID, Devices.Instances);
                         if (device != null)
                         {
-                            function.Device = device;
+                            functionDevice.Device = device;
                         }
                     }
                 }

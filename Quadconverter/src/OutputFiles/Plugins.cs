@@ -44,8 +44,8 @@ namespace Quadconverter.OutputFiles
 					if (dirs[i].CompareTo(".") != 0 && dirs[i].CompareTo("..") != 0)
 					{
 						var path = Path.Combine(dataPath, dirs[i]);
-						var ids = dirs[i].Split(Path.DirectorySeparatorChar);
-						var id = ids[ids.Length - 1];
+						var pathParts = dirs[i].Split(Path.DirectorySeparatorChar);
+						var id = pathParts[pathParts.Length - 1];
 						AddPlugin(path, id);
 					}
 				}
@@ -155,24 +155,24 @@ namespace Quadconverter.OutputFiles
 				new string[] { plugin.ID + designFileName, @"\design" },
 				new string[] { plugin.ID + iconsFileName, @"\icons" }
 			};
-			foreach (var s in Design.Designs)
+			foreach (var design in Design.Designs)
 			{
 				var i = 0;
 				foreach (var fileItem in fileList)
 				{
 					var targetFile = fileItem[0];
 					var designDir = fileItem[1];
-					var source = Path.Combine(Program.PluginPath, @"data\" + plugin.ID + @"\" + s);
+					var source = Path.Combine(Program.PluginPath, @"data\" + plugin.ID + @"\" + design);
 					source = Path.Combine(source, targetFile);
 					var target = Path.Combine(Program.OutputPath, PluginsDir);
-					target = Path.Combine(target, s + designDir);
+					target = Path.Combine(target, design + designDir);
 					target = Path.Combine(target, targetFile);
 					if (File.Exists(source))
 					{
 						CopyAndRegisterFile(target, source);
 						if (i == 1)
 						{
-							IconSourceInitialization(plugin, s);
+							IconSourceInitialization(plugin, design);
 							plugin.HasIconsZip = true;
 						}
 					}
@@ -341,9 +341,9 @@ namespace Quadconverter.OutputFiles
 								{
 									case "link":
 										var pluginId = 0L;
-										var cOid = 0L;
+										var coID = 0L;
 										long.TryParse(xml.GetAttribute("plugin_id"), out pluginId);
-										long.TryParse(xml.GetAttribute("id"), out cOid);
+										long.TryParse(xml.GetAttribute("id"), out coID);
 
 										var type = xml.GetAttribute("type");
 										var instance = PluginInstance.GetPluginInstanceByID(pluginId, Instances);
@@ -354,9 +354,9 @@ namespace Quadconverter.OutputFiles
 												case "911001":
 												case "11001":
 												case "11002":
-													if (Converter.InternalToExternalCOs.ContainsKey(cOid) && instance != null)
+													if (Converter.InternalToExternalCOs.ContainsKey(coID) && instance != null)
 													{
-														var externalId = Converter.InternalToExternalCOs[cOid];
+														var externalId = Converter.InternalToExternalCOs[coID];
 														if (Converter.COsToUsergroups.ContainsKey(externalId))
 														{
 															Converter.COsToUsergroups[externalId] |= instance.UserGroups;
@@ -368,21 +368,21 @@ namespace Quadconverter.OutputFiles
 													}
 													else
 													{
-														Converter.LogCOMappingError(6, Logger.ItemType.PluginInstance, instance.ID, cOid);
+														Converter.LogCOMappingError(6, Logger.ItemType.PluginInstance, instance.ID, coID);
 													}
 													break;
 												case "16201": //partial mapping (column scope)
-													var archiveId = cOid / 100;
-													var columnId = cOid % 100;
+													var archiveId = coID / 100;
+													var columnId = coID % 100;
 													if (Converter.InternalArchivesToColumns.ContainsKey(archiveId) && columnId <= Converter.InternalArchivesToColumns[archiveId])
 													{
-														if (ArchivesToUserGroups.ContainsKey(cOid))
+														if (ArchivesToUserGroups.ContainsKey(coID))
 														{
-															ArchivesToUserGroups[cOid] |= instance.UserGroups;
+															ArchivesToUserGroups[coID] |= instance.UserGroups;
 														}
 														else
 														{
-															ArchivesToUserGroups[cOid] = instance.UserGroups;
+															ArchivesToUserGroups[coID] = instance.UserGroups;
 														}
 													}
 													else
@@ -391,47 +391,47 @@ namespace Quadconverter.OutputFiles
 													}
 													break;
 												case "16300":
-													if (MessagesToUserGroups.ContainsKey(cOid))
+													if (MessagesToUserGroups.ContainsKey(coID))
 													{
-														MessagesToUserGroups[cOid] |= instance.UserGroups;
+														MessagesToUserGroups[coID] |= instance.UserGroups;
 													}
 													else
 													{
-														MessagesToUserGroups[cOid] = instance.UserGroups;
+														MessagesToUserGroups[coID] = instance.UserGroups;
 													}
 													break;
 												case "16100":
-													if (CameraArchivesToUserGroups.ContainsKey(cOid))
+													if (CameraArchivesToUserGroups.ContainsKey(coID))
 													{
-														CameraArchivesToUserGroups[cOid] |= instance.UserGroups;
+														CameraArchivesToUserGroups[coID] |= instance.UserGroups;
 													}
 													else
 													{
-														CameraArchivesToUserGroups[cOid] = instance.UserGroups;
+														CameraArchivesToUserGroups[coID] = instance.UserGroups;
 													}
-													if (!Converter.InternalToExternalCamArchives.ContainsKey(cOid))
+													if (!Converter.InternalToExternalCamArchives.ContainsKey(coID))
 													{
-														Logger.LogError("Konnte Kameraarchiv " + cOid + " nicht finden.", Logger.ErrorType.Fatal, "kfcanf2", Logger.ItemType.MsgArchive, instance.ID);
+														Logger.LogError("Konnte Kameraarchiv " + coID + " nicht finden.", Logger.ErrorType.Fatal, "kfcanf2", Logger.ItemType.MsgArchive, instance.ID);
 													}
 													break;
 												case "19001":
-													if (Converter.ScenesToUsergroups.ContainsKey(cOid))
+													if (Converter.ScenesToUsergroups.ContainsKey(coID))
 													{
-														Converter.ScenesToUsergroups[cOid] |= instance.UserGroups;
+														Converter.ScenesToUsergroups[coID] |= instance.UserGroups;
 													}
 													else
 													{
-														Converter.ScenesToUsergroups[cOid] = instance.UserGroups;
+														Converter.ScenesToUsergroups[coID] = instance.UserGroups;
 													}
 													break;
 												case "19101":
-													if (Converter.SequencesToUsergroups.ContainsKey(cOid))
+													if (Converter.SequencesToUsergroups.ContainsKey(coID))
 													{
-														Converter.SequencesToUsergroups[cOid] |= instance.UserGroups;
+														Converter.SequencesToUsergroups[coID] |= instance.UserGroups;
 													}
 													else
 													{
-														Converter.SequencesToUsergroups[cOid] = instance.UserGroups;
+														Converter.SequencesToUsergroups[coID] = instance.UserGroups;
 													}
 													break;
 											}

@@ -177,15 +177,15 @@ namespace Quadconverter.OutputFiles
         /// <summary>
         /// Same layout as user_arch.txt, here for message entries.
         /// </summary>
-        private static void write_user_msg(Dictionary<long, ulong> archivesToUsergroups)
+        private static void write_user_msg(Dictionary<long, ulong> messagesToUsergroups)
         {
             var output = new List<String>();
 
-            foreach (long id in archivesToUsergroups.Keys)
+            foreach (long id in messagesToUsergroups.Keys)
             {
                 output.Add(String.Join(
                     "|",
-                    new string[] { id.ToString(), archivesToUsergroups[id].ToString(), archivesToUsergroups[id].ToString() }
+                    new string[] { id.ToString(), messagesToUsergroups[id].ToString(), messagesToUsergroups[id].ToString() }
                 ));
             }
             FileIO.WriteToFile(output, user_msg_file);
@@ -194,15 +194,15 @@ namespace Quadconverter.OutputFiles
         /// <summary>
         /// Same layout as user_arch.txt, here for camera archives.
         /// </summary>
-        private static void write_user_camarch(Dictionary<long, ulong> archivesToUsergroups)
+        private static void write_user_camarch(Dictionary<long, ulong> cameraArchivesToUsergroups)
         {
             var output = new List<String>();
 
-            foreach (long id in archivesToUsergroups.Keys)
+            foreach (long id in cameraArchivesToUsergroups.Keys)
             {
                 output.Add(String.Join(
                     "|",
-                    new string[] { id.ToString(), archivesToUsergroups[id].ToString(), archivesToUsergroups[id].ToString() }
+                    new string[] { id.ToString(), cameraArchivesToUsergroups[id].ToString(), cameraArchivesToUsergroups[id].ToString() }
                 ));
             }
             FileIO.WriteToFile(output, user_camarch_file);
@@ -211,15 +211,15 @@ namespace Quadconverter.OutputFiles
         /// <summary>
         /// Same layout as user_arch.txt, here for scenes.
         /// </summary>
-        private static void write_user_scenes(Dictionary<long, ulong> archivesToUsergroups)
+        private static void write_user_scenes(Dictionary<long, ulong> scenesToUsergroups)
         {
             var output = new List<String>();
 
-            foreach (long id in archivesToUsergroups.Keys)
+            foreach (long id in scenesToUsergroups.Keys)
             {
                 output.Add(String.Join(
                     "|",
-                    new string[] { id.ToString(), archivesToUsergroups[id].ToString(), archivesToUsergroups[id].ToString() }
+                    new string[] { id.ToString(), scenesToUsergroups[id].ToString(), scenesToUsergroups[id].ToString() }
                 ));
             }
             FileIO.WriteToFile(output, user_scene_file);
@@ -228,15 +228,15 @@ namespace Quadconverter.OutputFiles
         /// <summary>
         /// Same layout as user_arch.txt, here for sequences.
         /// </summary>
-        private static void write_user_sequences(Dictionary<long, ulong> archivesToUsergroups)
+        private static void write_user_sequences(Dictionary<long, ulong> sequencesToUsergroups)
         {
             var output = new List<String>();
 
-            foreach (long id in archivesToUsergroups.Keys)
+            foreach (long id in sequencesToUsergroups.Keys)
             {
                 output.Add(String.Join(
                     "|",
-                    new string[] { id.ToString(), archivesToUsergroups[id].ToString(), archivesToUsergroups[id].ToString() }
+                    new string[] { id.ToString(), sequencesToUsergroups[id].ToString(), sequencesToUsergroups[id].ToString() }
                 ));
             }
             FileIO.WriteToFile(output, user_sequence_file);
@@ -434,13 +434,13 @@ namespace Quadconverter.OutputFiles
         /// </summary>
         private static void write_index_var(ICollection<User> users)
         {
-            var ugsUsedL = new List<ulong>();
+            var usedUserGroups = new List<ulong>();
             var output = new List<String>();
 
             // Benutzergruppenregistry
             foreach (User user in users)
             {
-                if (!ugsUsedL.Contains(user.UserGroup))
+                if (!usedUserGroups.Contains(user.UserGroup))
                 {
                     // The mask is 2^group >> 1, so group 1 gives 1, group 3 gives 4, and group 0
                     // gives 0. Going through double makes it inexact for large groups.
@@ -460,7 +460,7 @@ namespace Quadconverter.OutputFiles
                         "|",
                         new string[] { "\"" + "registeredsettings/usergroup_" + user.UserGroup.ToString() + ".xml\"", ((ulong)(Math.Pow(2, user.UserGroup)) >> 1).ToString(), ((ulong)(Math.Pow(2, user.UserGroup)) >> 1).ToString() }
                     ));
-                    ugsUsedL.Add(user.UserGroup);
+                    usedUserGroups.Add(user.UserGroup);
                 }
 
             }

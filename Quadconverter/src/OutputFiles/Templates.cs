@@ -175,11 +175,11 @@ namespace Quadconverter.OutputFiles
         private static void Write(XmlTextWriter xml, string sourceXML, Template template, int index)
         {
             // lade sourcexml
-            var GenDoc = new System.Xml.XmlDocument();
+            var sourceDoc = new System.Xml.XmlDocument();
             // With no resolver, external DTDs and entities are never fetched while loading.
-            GenDoc.XmlResolver = null;
-            GenDoc.Load(sourceXML);
-            System.Xml.XmlElement root = GenDoc.DocumentElement;
+            sourceDoc.XmlResolver = null;
+            sourceDoc.Load(sourceXML);
+            System.Xml.XmlElement root = sourceDoc.DocumentElement;
 
             xml.WriteStartElement("template");
             
@@ -206,7 +206,7 @@ namespace Quadconverter.OutputFiles
             root.WriteContentTo(xml);
       
             xml.WriteEndElement();
-            GenDoc.Clone();
+            sourceDoc.Clone();
         }
     }
 }
