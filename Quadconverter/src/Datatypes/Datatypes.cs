@@ -275,9 +275,7 @@ namespace Quadconverter.Datatypes
                 long.TryParse(xml.GetAttribute("co_enable_timer"), out coActivate);
                 long.TryParse(xml.GetAttribute("timerid"), out timerID);
 
-                string logicID = xml.GetAttribute("id");
-
-                long.TryParse(logicID, out id);
+                long.TryParse(xml.GetAttribute("id"), out id);
 
                 UInt64.TryParse(xml.GetAttribute("subtpl"), out subtplID);
 

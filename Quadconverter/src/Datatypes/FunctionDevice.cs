@@ -46,9 +46,7 @@ namespace Quadconverter.Datatypes
 				long.TryParse (xml.GetAttribute ("deviceid"), out deviceID);
 				ulong.TryParse (xml.GetAttribute ("usergrps"), out userGroups);
 
-				long tmp = 0;
-				long.TryParse (xml.GetAttribute ("coVisible"), out tmp);
-				visible_slot = tmp;
+				long.TryParse (xml.GetAttribute ("coVisible"), out visible_slot);
 
 				string att;
 
