@@ -65,7 +65,7 @@ namespace Quadconverter.OutputFiles
 		{
 			foreach (var plugin in Availables)
 			{
-				if (Instances.Any(x => (object)x.ParentPlugin == (object)plugin))
+				if (Instances.Any(x => x.ParentPlugin == plugin))
 				{
 					ProjectPlugins.Add(plugin);
 				}

@@ -296,7 +296,7 @@ namespace Quadconverter.OutputFiles
             {
                 // Math.Pow goes through double. It is exact for 100, but it is used here only as
                 // the constant divisor.
-                archiveID = messageID / (long)Math.Pow(10, (double)2);
+                archiveID = messageID / (long)Math.Pow(10, 2);
                 if (!archiveIDs.Contains(archiveID))
                     archiveIDs.Add(archiveID);
             }
