@@ -69,10 +69,10 @@ namespace Quadconverter.OutputFiles
                     // Designs other than design_0 also reuse the design_0 XAML icons: the archive
                     // is copied once into the output and its entries are added to commonIcons, so
                     // menu icons found there give no warning.
-                    filename = Path.Combine(designFolder.Replace(design, "design_0"), "icons.xaml.zip");
+                    filename = Path.Combine(designFolder.Replace(design, "design_0"), Program.XamlCommonIconsArchive);
                     if (File.Exists(filename))
                     {
-                        targetFile = Program.OutputPath + ClientDir + "design_0" + "\\client_" + "icons.xaml.zip";
+                        targetFile = Program.OutputPath + ClientDir + "design_0" + "\\client_" + Program.XamlCommonIconsArchive;
                         // Copied only if absent, because this branch runs once per non-zero design
                         // and the first copy is enough.
                         if (!File.Exists(targetFile))
@@ -358,10 +358,10 @@ namespace Quadconverter.OutputFiles
         {
             if (Design.UseDesign.IsQC)
             {
-                string filename = Path.Combine(Path.Combine(Program.ClientPath, "design_0"), "components.xaml.zip");
+                string filename = Path.Combine(Path.Combine(Program.ClientPath, "design_0"), Program.XamlComponentsArchive);
                 if (File.Exists(filename))
                 {
-                    CopyFile("design_0", "components.xaml.zip", "client_");
+                    CopyFile("design_0", Program.XamlComponentsArchive, "client_");
                 }
             }
         }
