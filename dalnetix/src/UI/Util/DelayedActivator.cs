@@ -81,7 +81,7 @@ namespace dalnetix.UI.Util
             {
                 if (stopAction != null)
                     dispatcher.BeginInvoke(
-                        (Delegate)stopAction,
+                        stopAction,
                         DispatcherPriority.Background);
             }
         }
@@ -114,7 +114,7 @@ namespace dalnetix.UI.Util
             // queued right after it.
             if (fireAction != null)
                 dispatcher.BeginInvoke(
-                    (Delegate)fireAction,
+                    fireAction,
                     DispatcherPriority.Render);
         }
 
