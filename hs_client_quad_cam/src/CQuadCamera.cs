@@ -468,8 +468,8 @@ namespace hs_client_quad_cam
                     // base | area picture
                     //  max | larger 
                     // min | smaller       
-                    double scale_width = (double)area_width / width;
-                    double scale_heigth = (double)area_height / height;
+                    double scale_width = area_width / width;
+                    double scale_heigth = area_height / height;
 
                     x_scale *= Math.Max(scale_width, scale_heigth);
                     y_scale *= Math.Max(scale_width, scale_heigth);
@@ -479,8 +479,8 @@ namespace hs_client_quad_cam
                     // base | area picture
                     //  max | larger 
                     // min | smaller       
-                    double scale_width = (double)area_width / width;
-                    double scale_heigth = (double)area_height / height;
+                    double scale_width = area_width / width;
+                    double scale_heigth = area_height / height;
 
                     x_scale *= Math.Min(scale_width, scale_heigth);
                     y_scale *= Math.Min(scale_width, scale_heigth);
@@ -491,8 +491,8 @@ namespace hs_client_quad_cam
                 {
                     // Dividing by the scale means the canvas exactly covers the display after the
                     // ScaleTransform is applied.
-                    this.camCanvas.Width = (double)this.display.Width / x_scale;
-                    this.camCanvas.Height = (double)this.display.Height / y_scale;
+                    this.camCanvas.Width = this.display.Width / x_scale;
+                    this.camCanvas.Height = this.display.Height / y_scale;
                     this.camCanvas.RenderTransform = new ScaleTransform(x_scale, y_scale);
                 }
                 else
@@ -502,8 +502,8 @@ namespace hs_client_quad_cam
                 }
 
                 // scaling the camera image
-                this.camImage.SetValue(Canvas.TopProperty, (double)((this.camCanvas.Height - height) / 2));
-                this.camImage.SetValue(Canvas.LeftProperty, (double)((this.camCanvas.Width - width) / 2));
+                this.camImage.SetValue(Canvas.TopProperty, (this.camCanvas.Height - height) / 2);
+                this.camImage.SetValue(Canvas.LeftProperty, (this.camCanvas.Width - width) / 2);
 
                 this.baseWidth = width;
                 this.baseHeight = height;
