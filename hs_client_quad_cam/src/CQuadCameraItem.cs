@@ -79,7 +79,7 @@ namespace hs_client_quad_cam
                 // The timeout is ten times the refresh interval, clamped to the range 5000–30000
                 // ms. For example, refresh 200 gives 5000, refresh 1000 gives 10000 and refresh
                 // 5000 gives 30000. Without attributes, Timeout stays 0.
-                this.Timeout = Math.Min(Math.Max(5000, this.myRefresh * 10), 30000);
+                this.Timeout = Math.Min(Math.Max(CQuadCamera.minTimeout, this.myRefresh * 10), CQuadCamera.maxTimeout);
             }
             if (!xml.IsEmptyElement)
             {
