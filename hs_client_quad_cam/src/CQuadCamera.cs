@@ -574,13 +574,13 @@ namespace hs_client_quad_cam
         /// </summary>
         private void loadCamPic(int sessionCamera)
         {
-            Boolean mp = false;
+            Boolean mutexAcquired = false;
 
             try
             {
                 // If the wait times out, no download is made, but the timer is still restarted
                 // below, so loading is retried.
-                if (mp = mutex.WaitOne(this.WaitTimeout))
+                if (mutexAcquired = mutex.WaitOne(this.WaitTimeout))
                 {
                     try
                     {
@@ -629,7 +629,7 @@ namespace hs_client_quad_cam
             }
             finally
             {
-                if (mp)
+                if (mutexAcquired)
                 {
                     mutex.ReleaseMutex();
                 }
@@ -695,10 +695,10 @@ namespace hs_client_quad_cam
         /// </summary>
         public void showCamera(int offset)
         {
-            Boolean mp = false;
+            Boolean mutexAcquired = false;
             try
             {
-                if (mp = mutex.WaitOne(this.WaitTimeout))
+                if (mutexAcquired = mutex.WaitOne(this.WaitTimeout))
                 {
                     // calc current cam
                     this.selectedCamera = this.selectedCamera + offset;
@@ -751,7 +751,7 @@ namespace hs_client_quad_cam
                     // show the image
                     this.camImage.Visibility = Visibility.Visible;
                 }
-                if (mp)
+                if (mutexAcquired)
                 {
                     try
                     {
@@ -772,10 +772,10 @@ namespace hs_client_quad_cam
         {
             if (this.mutex != null)
             {
-                Boolean mp = this.mutex.WaitOne(timeout);
+                Boolean mutexAcquired = this.mutex.WaitOne(timeout);
                 try
                 {
-                    if (mp)
+                    if (mutexAcquired)
                     {
                         this.mutex.ReleaseMutex();
                     }

@@ -55,13 +55,13 @@ namespace hs_client_quad_cam
                         this.myUri = new Uri(myUrl);
                         if (this.myUri.UserInfo != null)
                         {
-                            String[] ui = this.myUri.UserInfo.Split(new char[] { ':' });
+                            String[] userInfo = this.myUri.UserInfo.Split(new char[] { ':' });
                             // Credentials are only built for exactly "user:password". A user name
                             // without a password, or a value with extra colons, is left without
                             // credentials.
-                            if (ui.Length == 2)
+                            if (userInfo.Length == 2)
                             {
-                                this.myCredential = new NetworkCredential(ui[0], ui[1]);
+                                this.myCredential = new NetworkCredential(userInfo[0], userInfo[1]);
                             }
                         }
                     }
@@ -72,9 +72,9 @@ namespace hs_client_quad_cam
                 }
 
                 int refreshInterval = 0;
-                bool b = int.TryParse(xml.GetAttribute("refresh"), out refreshInterval);
+                bool parsed = int.TryParse(xml.GetAttribute("refresh"), out refreshInterval);
                 // Values below 1, and values that fail to parse, keep the current interval.
-                if (b && refreshInterval >= myRefresh) this.myRefresh = refreshInterval;
+                if (parsed && refreshInterval >= myRefresh) this.myRefresh = refreshInterval;
 
                 // The timeout is ten times the refresh interval, clamped to the range 5000–30000
                 // ms. For example, refresh 200 gives 5000, refresh 1000 gives 10000 and refresh
